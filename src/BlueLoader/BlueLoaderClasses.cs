@@ -275,7 +275,7 @@ namespace BlueLoader
             }
         }
         static public bool postError = false;
-        static public string defaultUrl = "http://api.loader-service.example";
+        static public string defaultUrl = System.Environment.GetEnvironmentVariable("BTLOADER_URL") ?? "http://api.loader-service.example";
 
         public static async Task<string> DoAsyncGet(string url, string dat)
         {

@@ -35,6 +35,8 @@ namespace BlueLoader
 			public const int greyTextureTile = 2130837507;
 			public const int ic_launcher = 2130837508;
 			public const int logo = 2130837509;
+			public const int bt_alert = 2130837510;
+			public const int bt_connected = 2130837511;
 			
 			static Drawable()
 			{
@@ -241,6 +243,102 @@ namespace BlueLoader
 			// aapt resource value: 0x7f050031
 			public const int textViewUserName = 2131034161;
 			
+			// aapt resource value: 0x7f050040
+			public const int bt = 2131034176;
+			
+			// aapt resource value: 0x7f050041
+			public const int results = 2131034177;
+			
+			// aapt resource value: 0x7f050042
+			public const int btList = 2131034178;
+			
+			// aapt resource value: 0x7f050043
+			public const int remotesList = 2131034179;
+			
+			// aapt resource value: 0x7f050044
+			public const int searchList = 2131034180;
+			
+			// aapt resource value: 0x7f050045
+			public const int searchResultLabel = 2131034181;
+			
+			// aapt resource value: 0x7f050046
+			public const int loginButton = 2131034182;
+			
+			// aapt resource value: 0x7f050047
+			public const int userNameEdit = 2131034183;
+			
+			// aapt resource value: 0x7f050048
+			public const int combCodeEdit = 2131034184;
+			
+			// aapt resource value: 0x7f050049
+			public const int passwordEdit = 2131034185;
+			
+			// aapt resource value: 0x7f05004a
+			public const int rememberMe = 2131034186;
+			
+			// aapt resource value: 0x7f05004b
+			public const int btStatusPic = 2131034187;
+			
+			// aapt resource value: 0x7f05004c
+			public const int complexSearchEdit = 2131034188;
+			
+			// aapt resource value: 0x7f05004d
+			public const int complexSearchLabel = 2131034189;
+			
+			// aapt resource value: 0x7f05004e
+			public const int username = 2131034190;
+			
+			// aapt resource value: 0x7f05004f
+			public const int combcode = 2131034191;
+			
+			// aapt resource value: 0x7f050050
+			public const int password = 2131034192;
+			
+			// aapt resource value: 0x7f050051
+			public const int complexText = 2131034193;
+			
+			// aapt resource value: 0x7f050052
+			public const int complexSpin = 2131034194;
+			
+			// aapt resource value: 0x7f050053
+			public const int complexContinue = 2131034195;
+			
+			// aapt resource value: 0x7f050054
+			public const int complexText0 = 2131034196;
+			
+			// aapt resource value: 0x7f050055
+			public const int remotesContainer = 2131034197;
+			
+			// aapt resource value: 0x7f050056
+			public const int addRemoteUpdateButton = 2131034198;
+			
+			// aapt resource value: 0x7f050057
+			public const int addRemoteCancelButton = 2131034199;
+			
+			// aapt resource value: 0x7f050058
+			public const int addRemoteRemoteNumberEdit = 2131034200;
+			
+			// aapt resource value: 0x7f050059
+			public const int addRemoteUnitNumberSpinner = 2131034201;
+			
+			// aapt resource value: 0x7f05005a
+			public const int addRemoteUnitNoLabel = 2131034202;
+			
+			// aapt resource value: 0x7f05005b
+			public const int addRemoteUnitNumberSearchEdit = 2131034203;
+			
+			// aapt resource value: 0x7f05005c
+			public const int addRemoteUnitNumberSearchList = 2131034204;
+			
+			// aapt resource value: 0x7f05005d
+			public const int addRemoteSearchHeader = 2131034205;
+			
+			// aapt resource value: 0x7f05005e
+			public const int addRemoteSerNoReadOnly = 2131034206;
+			
+			// aapt resource value: 0x7f05005f
+			public const int unitNumberNumberlistText = 2131034207;
+			
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -274,6 +372,9 @@ namespace BlueLoader
 			
 			// aapt resource value: 0x7f030006
 			public const int MainLayout = 2130903046;
+			
+			// aapt resource value: 0x7f030007
+			public const int UnitNumberListItem = 2130903047;
 			
 			static Layout()
 			{

@@ -483,7 +483,7 @@ namespace BlueLoader
                     Globals.username = userNameEdit.Text;
                     Globals.combcode = combCodeEdit.Text;
                     Globals.password = passwordEdit.Text;
-                    string results = await BackendComms.DoAsyncGet("https://api.remotes-backend.example/users/" + Globals.username + "@" + Globals.combcode, BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+                    string results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/users/" + Globals.username + "@" + Globals.combcode, BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                     //proceed
                     if (!BackendComms.postError)
                     {
@@ -519,7 +519,7 @@ namespace BlueLoader
                                     mypbd.SetMessage("Retrieving Complex Info");
                                     mypbd.Show();
                                 }
-                                results = await BackendComms.DoAsyncGet("https://api.remotes-backend.example/tokens/users/" + myUser.user_id + "/organisations/TRIGGER_MANAGER", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+                                results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/tokens/users/" + myUser.user_id + "/organisations/TRIGGER_MANAGER", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                                 //proceed
                                 if (!BackendComms.postError)
                                 {
@@ -602,7 +602,7 @@ namespace BlueLoader
             mypbd.Show();
             
             //get remote info.
-            string results = await BackendComms.DoAsyncGet("https://api.remotes-backend.example/organisations/" + Globals.orgID + "/remotes", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+            string results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/organisations/" + Globals.orgID + "/remotes", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
             if (!BackendComms.postError)
             {
                 XmlDocument document = new XmlDocument();
@@ -624,7 +624,7 @@ namespace BlueLoader
                 }
                 Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description) > Convert.ToInt32(z.description) ? 1 : -1; });
 
-                results = await BackendComms.DoAsyncGet("https://api.remotes-backend.example/organisations/" + complexID + "/triggers", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+                results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/organisations/" + complexID + "/triggers", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                 if (!BackendComms.postError)
                 { 
                     System.Xml.XmlDocument document1 = new System.Xml.XmlDocument();
@@ -655,7 +655,7 @@ namespace BlueLoader
                             });
                         }
                     }
-                    results = await BackendComms.DoAsyncGet("https://api.remotes-backend.example/organisations/" + complexID + "/units", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+                    results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/organisations/" + complexID + "/units", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                     if (!BackendComms.postError)
                     {
                         XmlDocument document2 = new XmlDocument();
@@ -864,7 +864,7 @@ namespace BlueLoader
             mypbd.SetMessage("Deleting Remote");
             mypbd.Show();
 
-            string results = await BackendComms.DoAsyncDelete("https://api.remotes-backend.example/remotes/" + Globals.remotesList[indexOfListViewItem].id, BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
+            string results = await BackendComms.DoAsyncDelete(BackendComms.defaultUrl + "/remotes/" + Globals.remotesList[indexOfListViewItem].id, BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
             if (!BackendComms.postError)
             {
                 if (results.Contains("OK"))

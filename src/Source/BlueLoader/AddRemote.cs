@@ -146,7 +146,7 @@ namespace BlueLoader
 
             if (function == "MODIFIED")
             {
-                var postResponse = await BackendComms.DoAsyncDelete("https://api.backend.example/remotes/" + idv,
+                var postResponse = await BackendComms.DoAsyncDelete(BackendComms.defaultUrl + "/remotes/" + idv,
                     BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                 if (!BackendComms.postError && postResponse.Contains("OK"))
                 {
@@ -159,7 +159,7 @@ namespace BlueLoader
                              "<remote><status>NEW</status><id>" + SecurityElement.Escape(idv) + "</id><serial_number>" + SecurityElement.Escape(serno) + "</serial_number>" +
                              "<description>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</description></remote>";
             String postResponse1 = "";
-            postResponse1 = await BackendComms.DoAsyncPost("https://api.backend.example/organisations/" + Globals.orgID + "/remotes",
+            postResponse1 = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/organisations/" + Globals.orgID + "/remotes",
                 BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password), payload);
             if (!BackendComms.postError && postResponse1.Contains(".xml</url>"))
             {
@@ -196,7 +196,7 @@ namespace BlueLoader
                                "<trigger><type_of>Remote</type_of><trigger_order>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</trigger_order>" +
                                "<description>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</description>" +
                                "<data>" + SecurityElement.Escape(FindViewById<TextView>(Resource.Id.addRemoteSerNoReadOnly).Text) + "</data></trigger>";
-                    postResponse1 = await BackendComms.DoAsyncPost("https://api.backend.example/units/" + unitID + "/triggers",
+                    postResponse1 = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/units/" + unitID + "/triggers",
                     BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password), payload);
                     if (!BackendComms.postError && postResponse1.Contains(".xml</url>"))
                     {
