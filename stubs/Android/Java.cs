@@ -37,10 +37,5 @@ namespace Java.Util
         {
             return new UUID(Guid.Parse(name));
         }
-
-        public override string ToString()
-        {
-            return value.ToString();
-        }
     }
 }

@@ -123,13 +123,9 @@ namespace Android.Widget
         {
             public AdapterContextMenuInfo(View targetView, int position, long id)
             {
-                TargetView = targetView;
-                Position = position;
                 Id = id;
             }
 
-            public View TargetView { get; }
-            public int Position { get; }
             public long Id { get; }
         }
     }

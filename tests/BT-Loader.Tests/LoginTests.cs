@@ -30,7 +30,8 @@ namespace BlueLoader.Tests
             Assert.False(Shown(Id.loginButton) || Shown(Id.userNameEdit) || Shown(Id.password));
             Assert.Equal(new[] { "Acacia Gardens (11)", "Marula Heights (12)", "Willow Court (10)" }, Rows(Id.complexSpin));
             Assert.True(Shown(Id.complexSearchEdit) && Shown(Id.complexContinue));
-            Assert.Equal("manager_4711_gate-keeper_true", LoginRepository.GetLogin().ToString().Substring(2));
+            var saved = LoginRepository.GetLogin();
+            Assert.Equal(new[] { "manager", "4711", "gate-keeper", "true" }, new[] { saved.Username, saved.CombCode, saved.Password, saved.RememberMe });
         }
 
         [Fact]

@@ -32,12 +32,13 @@ namespace BlueLoader.Tests
             Assert.Equal("Add Remote", Title);
             Assert.Equal("5", Text(Id.addRemoteRemoteNumberEdit));
             Assert.Equal(new[] { "A1", "A2", "B1" }, Rows(Id.addRemoteUnitNumberSpinner));
+            Host.Type(Id.addRemoteRemoteNumberEdit, "3");
             Host.Pick(Id.addRemoteUnitNumberSpinner, 2);
             Host.Click(Id.addRemoteUpdateButton);
             Assert.Equal("BT Loader", Title);
             Assert.Equal("Remote 1193046 added successfully", Text(Id.results));
-            Assert.Equal("5 | 1193046 | B1", Rows(Id.remotesList).Last());
-            Assert.Equal(new[] { "1 1193000 100", "2 2000001 101", "4 3000003 ", "5 1193046 102" }, Remotes());
+            Assert.Equal(new[] { "1 | 1193000 | A1", "2 | 2000001 | A2", "3 | 1193046 | B1", "4 | 3000003 | None" }, Rows(Id.remotesList));
+            Assert.Equal(new[] { "1 1193000 100", "2 2000001 101", "4 3000003 ", "3 1193046 102" }, Remotes());
         }
 
         [Fact]
