@@ -27,7 +27,7 @@ namespace Android.App
         public static List<string> Toasts { get; } = new List<string>();
         public static ProgressDialog Dialog { get; internal set; }
         public static Menu OpenMenu { get; internal set; }
-        public static BluetoothAdapter Bluetooth { get; set; }
+        public static BluetoothAdapter Bluetooth { get; private set; }
         public static bool Offline { get; set; }
 
         public static Activity Front { get { return Activities.LastOrDefault(); } }
@@ -147,8 +147,7 @@ namespace Android.App
                 var list = view as AdapterView;
                 if (list == null || !list.ContextMenuRegistered || position >= list.Count)
                     return false;
-                var row = list.Adapter.GetView(position, null, list);
-                Front.OpenContextMenu(list, new AdapterView.AdapterContextMenuInfo(row, position, list.Adapter.GetItemId(position)));
+                Front.OpenContextMenu(list, new AdapterView.AdapterContextMenuInfo(null, position, list.Adapter.GetItemId(position)));
                 return true;
             });
         }
