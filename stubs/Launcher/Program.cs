@@ -19,6 +19,7 @@ namespace Launcher
         static int Main(string[] args)
         {
             var bonded = new List<BluetoothDevice>();
+            var away = new List<string>();
             var bluetooth = "on";
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -26,9 +27,13 @@ namespace Launcher
                     bonded.Add(new BluetoothDevice(args[i + 1].Split('=')[0], args[i + 1].Split('=').Last()));
                 else if (args[i] == "--bluetooth")
                     bluetooth = args[i + 1];
+                else if (args[i] == "--away")
+                    away.Add(args[i + 1]);
             }
             if (bonded.Count == 0)
                 bonded.Add(new BluetoothDevice("btloader-1", "00:00:00:00:00:01"));
+            foreach (var device in bonded.Where(d => away.Contains(d.Name)))
+                device.InReach = false;
             var adapter = bluetooth == "none" ? null : new BluetoothAdapter(bluetooth != "off", bonded.ToArray());
             try
             {
