@@ -57,6 +57,28 @@ namespace BlueLoader.Tests
         }
 
         [Fact]
+        public void WithoutAnAdapterTheRemoteListOpensAndCloses()
+        {
+            Launch(null);
+            LogIn();
+            Host.Click(Id.complexContinue);
+            Assert.Equal(3, Rows(Id.remotesList).Length);
+            Assert.False(Shown(Id.bt) || Shown(Id.btList));
+            Host.Back();
+            Host.Choose(1);
+            Assert.True(Shown(Id.complexContinue));
+        }
+
+        [Fact]
+        public void ALinkThatDropsClosesTheSocket()
+        {
+            Start();
+            loader.Socket.InputStream.Close();
+            Host.WaitFor(() => Text(Id.results) == "Socket Closed", 5000);
+            Assert.False(loader.Socket.IsConnected);
+        }
+
+        [Fact]
         public void SeveralLoadersAreListedAtTheRemoteList()
         {
             var second = new BluetoothDevice("btloader-2", "00:00:00:00:00:02");

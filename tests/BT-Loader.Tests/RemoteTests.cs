@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 using Android.App;
 using Xunit;
 using Id = BlueLoader.Resource.Id;
@@ -22,6 +23,17 @@ namespace BlueLoader.Tests
             Assert.Equal("Acacia Gardens", Text(Id.complexText0));
             Assert.Equal(new[] { "1 | 1193000 | A1", "2 | 2000001 | A2", "4 | 3000003 | None" }, Rows(Id.remotesList));
             Assert.False(Shown(Id.complexSpin) || Shown(Id.complexContinue));
+        }
+
+        [Fact]
+        public void ManyRemotesAreListedInNumberOrder()
+        {
+            backend.Data.AddFirst(new XElement("remote", new XAttribute("id", 900), new XAttribute("organisation_id", 11), new XAttribute("description", 19), new XAttribute("serial_number", 900)));
+            for (int number = 5; number <= 18; number++)
+                backend.Data.Add(new XElement("remote", new XAttribute("id", 900 + number), new XAttribute("organisation_id", 11), new XAttribute("description", number), new XAttribute("serial_number", 900 + number)));
+            OpenComplex();
+            var numbers = Rows(Id.remotesList).Select(row => int.Parse(row.Split(' ')[0])).ToArray();
+            Assert.Equal(numbers.OrderBy(number => number), numbers);
         }
 
         [Fact]
@@ -116,6 +128,31 @@ namespace BlueLoader.Tests
             Assert.Equal("Remote edited successfully", Text(Id.results));
             Assert.Equal(new[] { "1 | 1193000 | A1", "4 | 3000003 | None", "9 | 2000001 | B1" }, Rows(Id.remotesList));
             Assert.Equal(new[] { "1 1193000 100", "4 3000003 ", "9 2000001 102" }, Remotes());
+        }
+
+        [Fact]
+        public void AnEditThatTheBackendRefusesLosesNoRemote()
+        {
+            OpenComplex();
+            Host.Hold(Id.remotesList, 1);
+            Host.Choose(2);
+            Host.Type(Id.addRemoteRemoteNumberEdit, "9");
+            // deleted elsewhere meanwhile: the delete fails and nothing is added
+            var remote = backend.Data.Elements("remote").Single(r => (string)r.Attribute("id") == "1001");
+            remote.Remove();
+            Host.Click(Id.addRemoteUpdateButton);
+            Assert.Equal("Not found.", Toasts().Last());
+            Assert.Equal(new[] { "1 1193000 100", "4 3000003 " }, Remotes());
+            // the delete goes through, the create is refused: Update adds it anew
+            backend.Data.Add(remote);
+            var complex = backend.Data.Elements("organisation").Single(o => (string)o.Attribute("id") == "11");
+            complex.Remove();
+            Host.Click(Id.addRemoteUpdateButton);
+            Assert.Equal("Edit Remote", Title);
+            backend.Data.Add(complex);
+            Assert.True(Host.Click(Id.addRemoteUpdateButton));
+            Assert.Equal("Remote edited successfully", Text(Id.results));
+            Assert.Equal(new[] { "1 1193000 100", "4 3000003 ", "9 2000001 101" }, Remotes());
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace BlueLoader
         private BluetoothAdapter adapter;
         private BluetoothDevice device;
         private BluetoothSocket _socket;
-        private List<BluetoothDevice> deviceList;
+        private List<BluetoothDevice> deviceList = new List<BluetoothDevice>();
         private List<BTDevice_result> btList;
         private List<string> searchList;
         private UserData myUser;
@@ -127,10 +127,10 @@ namespace BlueLoader
             this.searchListView = FindViewById<ListView>(Resource.Id.searchList);
             this.searchListView.ItemClick += SearchList_ItemClick;
             this.searchResultLabel = FindViewById<TextView>(Resource.Id.searchResultLabel);
-            this.buttonBT.Click += delegate {
+            this.buttonBT.Click += async delegate {
                 Action go = () => { btStatusPic.Visibility = ViewStates.Invisible; buttonBT.Visibility = ViewStates.Gone; };
                 RunOnUiThread(go);
-                DoBTCheck();
+                await Task.Run(() => DoBTCheck());
             };
             this.loginButton = FindViewById<Button>(Resource.Id.loginButton);
             this.loginButton.Click += LoginButton_Click;
@@ -225,7 +225,7 @@ namespace BlueLoader
                     this.busyWithRemote = false;
                     if (resultCode == Result.Ok)
                     {
-                        Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description) > Convert.ToInt32(z.description) ? 1 : -1; });
+                        Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description).CompareTo(Convert.ToInt32(z.description)); });
                         if (remotesListView.Adapter != null)
                         {
                             remotesListView.Adapter.Dispose();
@@ -239,7 +239,7 @@ namespace BlueLoader
                     this.busyWithRemote = false;
                     if (resultCode == Result.Ok)
                     {
-                        Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description) > Convert.ToInt32(z.description) ? 1 : -1; });
+                        Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description).CompareTo(Convert.ToInt32(z.description)); });
                         if (remotesListView.Adapter != null)
                         {
                             remotesListView.Adapter.Dispose();
@@ -383,7 +383,7 @@ namespace BlueLoader
                 }
             }
         }
-        public void DeviceListItem_Click(object sender, AdapterView.ItemClickEventArgs e)
+        public async void DeviceListItem_Click(object sender, AdapterView.ItemClickEventArgs e)
         {
             int index = e.Position;
             string devName = this.btList[index].deviceName;
@@ -403,7 +403,7 @@ namespace BlueLoader
                     _socket = device.CreateRfcommSocketToServiceRecord(uuid);
                     if (!_socket.IsConnected)
                     {
-                        _socket.Connect();
+                        await Task.Run(() => _socket.Connect());
                     }
                     if (_socket.IsConnected)
                     {
@@ -622,7 +622,7 @@ namespace BlueLoader
                         unit_description = ""
                     });
                 }
-                Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description) > Convert.ToInt32(z.description) ? 1 : -1; });
+                Globals.remotesList.Sort(delegate (Remotes y, Remotes z) { return Convert.ToInt32(y.description).CompareTo(Convert.ToInt32(z.description)); });
 
                 results = await BackendComms.DoAsyncGet(BackendComms.defaultUrl + "/organisations/" + complexID + "/triggers", BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
                 if (!BackendComms.postError)
@@ -931,6 +931,7 @@ namespace BlueLoader
                         int tmpCnt = inCount;
                         int tmpPtr = await ReadFromSocket(_socket, this.rxBuffer, tmpCnt, this.rxBuffer.Length - tmpCnt);
                         inCount = tmpCnt + tmpPtr;
+                        if (tmpPtr == 0) { break; }     //the link is gone: the read failed or the stream ended
                     }
                     catch
                     {

@@ -152,6 +152,14 @@ namespace BlueLoader
                 {
                     Globals.remotesList.RemoveAt(remoteToDelete);
                     if (triggerToDelete > -1) { Globals.triggersList.RemoveAt(triggerToDelete); }
+                    function = "NEW";       //the remote is gone from the backend: a second Update adds it anew
+                }
+                else
+                {
+                    Toast.MakeText(this, postResponse, ToastLength.Long).Show();
+                    if (mypbd.IsShowing) { mypbd.Cancel(); mypbd.Dispose(); }
+                    updateButton.Enabled = true;
+                    return;
                 }
             }
 
@@ -174,7 +182,7 @@ namespace BlueLoader
                         unit_description = newUnitNo
                     });
                 //sort remotes by number
-                Globals.remotesList.Sort((y, z) => Convert.ToInt32(y.description) > Convert.ToInt32(z.description) ? 1 : -1);
+                Globals.remotesList.Sort((y, z) => Convert.ToInt32(y.description).CompareTo(Convert.ToInt32(z.description)));
                 if (Globals.unitsList.Count > 0)
                 {
                     if (mypbd.IsShowing)
@@ -218,6 +226,11 @@ namespace BlueLoader
                 }
                 SetResult(Result.Ok);
                 Finish();
+            }
+            else
+            {
+                Toast.MakeText(this, postResponse1, ToastLength.Long).Show();
+                updateButton.Enabled = true;
             }
             if (mypbd.IsShowing) { mypbd.Cancel(); mypbd.Dispose(); }
         }
