@@ -20,7 +20,7 @@ namespace BlueLoader
         EditText remoteNumberEdit;
         Spinner unitNoSpinner;
         TextView searchLabel;
-        EditText unitNumberEdit;
+        EditText unitNumberSearchEdit;
         ListView unitNumberSearchListview;
         List<string> searchList;
         static bool srchLock = false;
@@ -54,8 +54,8 @@ namespace BlueLoader
                 unitNoSpinner.Visibility = ViewStates.Gone;
                 FindViewById<TextView>(Resource.Id.addRemoteUnitNoLabel).Visibility = ViewStates.Gone;
             }
-            unitNumberEdit = FindViewById<EditText>(Resource.Id.addRemoteUnitNumberSearchEdit);
-            unitNumberEdit.TextChanged += new EventHandler<global::Android.Text.TextChangedEventArgs>(UnitSearch_TextChanged);
+            unitNumberSearchEdit = FindViewById<EditText>(Resource.Id.addRemoteUnitNumberSearchEdit);
+            unitNumberSearchEdit.TextChanged += new EventHandler<global::Android.Text.TextChangedEventArgs>(UnitSearch_TextChanged);
             unitNumberSearchListview = FindViewById<ListView>(Resource.Id.addRemoteUnitNumberSearchList);
             unitNumberSearchListview.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(SearchList_ItemClick);
             searchLabel = FindViewById<TextView>(Resource.Id.addRemoteSearchHeader);
@@ -146,9 +146,9 @@ namespace BlueLoader
 
             if (function == "MODIFIED")
             {
-                var postResponse = await BackendComms.DoAsyncDelete(BackendComms.defaultUrl + "/remotes/" + idv,
+                var deleteResponse = await BackendComms.DoAsyncDelete(BackendComms.defaultUrl + "/remotes/" + idv,
                     BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password));
-                if (!BackendComms.postError && postResponse.Contains("OK"))
+                if (!BackendComms.postError && deleteResponse.Contains("OK"))
                 {
                     Globals.remotesList.RemoveAt(remoteToDelete);
                     if (triggerToDelete > -1) { Globals.triggersList.RemoveAt(triggerToDelete); }
@@ -156,7 +156,7 @@ namespace BlueLoader
                 }
                 else
                 {
-                    Toast.MakeText(this, postResponse, ToastLength.Long).Show();
+                    Toast.MakeText(this, deleteResponse, ToastLength.Long).Show();
                     if (mypbd.IsShowing) { mypbd.Cancel(); mypbd.Dispose(); }
                     updateButton.Enabled = true;
                     return;
@@ -166,12 +166,11 @@ namespace BlueLoader
             String payload = "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" +
                              "<remote><status>NEW</status><id>" + SecurityElement.Escape(idv) + "</id><serial_number>" + SecurityElement.Escape(serno) + "</serial_number>" +
                              "<description>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</description></remote>";
-            String postResponse1 = "";
-            postResponse1 = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/organisations/" + Globals.orgID + "/remotes",
+            String postResponse = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/organisations/" + Globals.orgID + "/remotes",
                 BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password), payload);
-            if (!BackendComms.postError && postResponse1.Contains(".xml</url>"))
+            if (!BackendComms.postError && postResponse.Contains(".xml</url>"))
             {
-                idv = postResponse1.Substring(postResponse1.LastIndexOf("remotes/") + 8);
+                idv = postResponse.Substring(postResponse.LastIndexOf("remotes/") + 8);
                 idv = idv.Substring(0, idv.Length - 10);
                 Globals.remotesList.Add(
                     new Remotes()
@@ -204,11 +203,11 @@ namespace BlueLoader
                                "<trigger><type_of>Remote</type_of><trigger_order>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</trigger_order>" +
                                "<description>" + SecurityElement.Escape(remoteNumberEdit.Text) + "</description>" +
                                "<data>" + SecurityElement.Escape(FindViewById<TextView>(Resource.Id.addRemoteSerNoReadOnly).Text) + "</data></trigger>";
-                    postResponse1 = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/units/" + unitID + "/triggers",
+                    postResponse = await BackendComms.DoAsyncPost(BackendComms.defaultUrl + "/units/" + unitID + "/triggers",
                     BackendComms.StringToBase64String(Globals.username + "@" + Globals.combcode + ":" + Globals.password), payload);
-                    if (!BackendComms.postError && postResponse1.Contains(".xml</url>"))
+                    if (!BackendComms.postError && postResponse.Contains(".xml</url>"))
                     {
-                        idv = postResponse1.Substring(postResponse1.LastIndexOf("triggers/") + 9);
+                        idv = postResponse.Substring(postResponse.LastIndexOf("triggers/") + 9);
                         idv = idv.Substring(0, idv.Length - 10);
                         Globals.triggersList.Add(
                             new Triggers()
@@ -229,7 +228,7 @@ namespace BlueLoader
             }
             else
             {
-                Toast.MakeText(this, postResponse1, ToastLength.Long).Show();
+                Toast.MakeText(this, postResponse, ToastLength.Long).Show();
                 updateButton.Enabled = true;
             }
             if (mypbd.IsShowing) { mypbd.Cancel(); mypbd.Dispose(); }
@@ -248,12 +247,12 @@ namespace BlueLoader
                 srchLock = true;
                 if (searchList == null) { searchList = new List<string>(); }
                 else { searchList.Clear(); }
-                string searchkform = unitNumberEdit.Text;
-                if (searchkform.Length > 0)
+                string searchTerm = unitNumberSearchEdit.Text;
+                if (searchTerm.Length > 0)
                 {
                     for (int i = 0; i < unitNoSpinner.Count; i++)
                     {
-                        if (unitNoSpinner.GetItemAtPosition(i).ToString().ToUpper().Contains(searchkform.ToUpper()))
+                        if (unitNoSpinner.GetItemAtPosition(i).ToString().ToUpper().Contains(searchTerm.ToUpper()))
                         { searchList.Add(unitNoSpinner.GetItemAtPosition(i).ToString()); }
                     }
                 }
@@ -276,10 +275,10 @@ namespace BlueLoader
         public void SearchList_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             int position = e.Position;
-            String test = searchList[position];
+            String selectedUnit = searchList[position];
             for (int i = 0; i < unitNoSpinner.Count; i++)
             {
-                if (unitNoSpinner.GetItemAtPosition(i).ToString() == test)
+                if (unitNoSpinner.GetItemAtPosition(i).ToString() == selectedUnit)
                 {
                     unitNoSpinner.SetSelection(i);
                     return;
