@@ -56,8 +56,8 @@ namespace BlueLoader
         private List<string> searchList;
         private UserData myUser;
         private System.Timers.Timer startupTimer;
-        private System.Threading.Thread uploader;
-        private int count = 1;
+        private System.Threading.Thread receiverThread;
+        private int portRxerState = 1;
         private int indexOfListViewItem = -1;
         private byte[] rxBuffer = new byte[32];
         private static Stage busyWith = Stage.Login;
@@ -96,7 +96,7 @@ namespace BlueLoader
             {
                 if (_socket.IsConnected)
                 {
-                    count = 2;
+                    portRxerState = 2;
                     _socket.InputStream.Close();
                     Thread.Sleep(1000);
                     _socket.Close();
@@ -286,11 +286,11 @@ namespace BlueLoader
                         RunOnUiThread(go2);
                         this.bluetoothPaired = true;
 
-                        if (uploader == null)
+                        if (receiverThread == null)
                         {
-                            uploader = new System.Threading.Thread(new ThreadStart(this.PortRxer));    //start receiver thread
-                            uploader.IsBackground = true;
-                            uploader.Start();
+                            receiverThread = new System.Threading.Thread(new ThreadStart(this.PortRxer));    //start receiver thread
+                            receiverThread.IsBackground = true;
+                            receiverThread.Start();
                         }
                     }
                 }
@@ -413,11 +413,11 @@ namespace BlueLoader
                         this.buttonBT.Visibility = ViewStates.Gone;
                         this.bluetoothPaired = true;
 
-                        if (uploader == null)
+                        if (receiverThread == null)
                         {
-                            uploader = new System.Threading.Thread(new ThreadStart(this.PortRxer));    //start receiver thread
-                            uploader.IsBackground = true;
-                            uploader.Start();
+                            receiverThread = new System.Threading.Thread(new ThreadStart(this.PortRxer));    //start receiver thread
+                            receiverThread.IsBackground = true;
+                            receiverThread.Start();
                         }
                     }
                 }
@@ -491,13 +491,13 @@ namespace BlueLoader
                         {
                             XmlDocument document = new XmlDocument();
                             document.LoadXml(results);
-                            XmlNode rslt_node = document.GetElementsByTagName("id")[0];
-                            XmlNode pay_node = document.GetElementsByTagName("organisation_id")[0];
+                            XmlNode id_node = document.GetElementsByTagName("id")[0];
+                            XmlNode org_node = document.GetElementsByTagName("organisation_id")[0];
                             XmlNode act_node = document.GetElementsByTagName("active")[0];
                             XmlNode urole_node = document.GetElementsByTagName("user_role_id")[0];
                             this.myUser = new UserData();
-                            this.myUser.user_id = rslt_node.InnerText.ToString();
-                            this.myUser.organisation_id = pay_node.InnerText.ToString();
+                            this.myUser.user_id = id_node.InnerText.ToString();
+                            this.myUser.organisation_id = org_node.InnerText.ToString();
                             this.myUser.user_active = act_node.InnerText.ToString();
                             this.myUser.user_role_id = urole_node.InnerText.ToString();
                             if (myUser.user_active == "true")
@@ -789,9 +789,9 @@ namespace BlueLoader
                     DeleteRemote();
                     return true;
                 case 1:
-                    Android.Content.Intent amm = new Android.Content.Intent(this, typeof(AddRemoteActivity));
-                    amm.PutExtra("FirstData", "MODIFIED|" + Globals.remotesList[indexOfListViewItem].serial_number);
-                    StartActivityForResult(amm, EDIT_REMOTE);
+                    Android.Content.Intent intent = new Android.Content.Intent(this, typeof(AddRemoteActivity));
+                    intent.PutExtra("FirstData", "MODIFIED|" + Globals.remotesList[indexOfListViewItem].serial_number);
+                    StartActivityForResult(intent, EDIT_REMOTE);
                     return true;
                 case 3:
                     if (!this.bluetoothPaired)
@@ -1070,9 +1070,9 @@ namespace BlueLoader
                                                                 Toast.MakeText(this, "Remote battery low.", ToastLength.Long).Show();
                                                             }
                                                             this.resText.Text = iSerno.ToString();
-                                                            Android.Content.Intent amm = new Android.Content.Intent(this, typeof(AddRemoteActivity));
-                                                            amm.PutExtra("FirstData", "NEW|" + iSerno.ToString());
-                                                            StartActivityForResult(amm, ADD_REMOTE);
+                                                            Android.Content.Intent intent = new Android.Content.Intent(this, typeof(AddRemoteActivity));
+                                                            intent.PutExtra("FirstData", "NEW|" + iSerno.ToString());
+                                                            StartActivityForResult(intent, ADD_REMOTE);
                                                         };
                                                         RunOnUiThread(go);
                                                     }
@@ -1102,7 +1102,7 @@ namespace BlueLoader
                         }
                         inCount = 0;
                     }
-                } while (count == 1);
+                } while (portRxerState == 1);
                 //close port
                 try
                 {
