@@ -156,7 +156,7 @@ namespace BlueLoader
                 this.userNameEdit.Text = logins.Username;
                 this.combCodeEdit.Text = logins.CombCode;
                 this.passwordEdit.Text = logins.Password;
-                this.rememberMe.Checked = (logins.RememberMe == "true") ? true : false;
+                this.rememberMe.Checked = logins.RememberMe == "true";
             }
             adapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
             if (adapter != null)
@@ -195,7 +195,6 @@ namespace BlueLoader
         }
         public override bool OnKeyUp(Keycode keyCode, KeyEvent e)
         {
-            DateTime now = System.DateTime.Now;     //for debounce
             if (e.KeyCode == Keycode.Back)
             {
                 if (busyWith == Stage.RemoteView)
@@ -386,7 +385,6 @@ namespace BlueLoader
         public async void DeviceListItem_Click(object sender, AdapterView.ItemClickEventArgs e)
         {
             int index = e.Position;
-            string devName = this.btList[index].deviceName;
             device = deviceList[index];
             this.btDeviceList.Visibility = ViewStates.Gone;
 
@@ -496,10 +494,10 @@ namespace BlueLoader
                             XmlNode act_node = document.GetElementsByTagName("active")[0];
                             XmlNode urole_node = document.GetElementsByTagName("user_role_id")[0];
                             this.myUser = new UserData();
-                            this.myUser.user_id = id_node.InnerText.ToString();
-                            this.myUser.organisation_id = org_node.InnerText.ToString();
-                            this.myUser.user_active = act_node.InnerText.ToString();
-                            this.myUser.user_role_id = urole_node.InnerText.ToString();
+                            this.myUser.user_id = id_node.InnerText;
+                            this.myUser.organisation_id = org_node.InnerText;
+                            this.myUser.user_active = act_node.InnerText;
+                            this.myUser.user_role_id = urole_node.InnerText;
                             if (myUser.user_active == "true")
                             {
                                 this.loginButton.Visibility = ViewStates.Gone;
@@ -533,7 +531,7 @@ namespace BlueLoader
                                         List<Organisations> orgs = new List<Organisations>(count);
                                         for (int i = 0; i < count; i++)
                                         {
-                                            orgs.Add(new Organisations { org_id = resultsNL1[i].InnerText.ToString(), display_name = resultsNL2[i].InnerText.ToString() });
+                                            orgs.Add(new Organisations { org_id = resultsNL1[i].InnerText, display_name = resultsNL2[i].InnerText });
                                         }
                                         orgs.Sort(delegate (Organisations y, Organisations z) { return string.Compare(y.display_name, z.display_name); });
                                         string[] selectionlist = new string[count];
@@ -928,10 +926,9 @@ namespace BlueLoader
                 {
                     try
                     {
-                        int tmpCnt = inCount;
-                        int tmpPtr = await ReadFromSocket(_socket, this.rxBuffer, tmpCnt, this.rxBuffer.Length - tmpCnt);
-                        inCount = tmpCnt + tmpPtr;
-                        if (tmpPtr == 0) { break; }     //the link is gone: the read failed or the stream ended
+                        int readCount = await ReadFromSocket(_socket, this.rxBuffer, inCount, this.rxBuffer.Length - inCount);
+                        inCount += readCount;
+                        if (readCount == 0) { break; }     //the link is gone: the read failed or the stream ended
                     }
                     catch
                     {
@@ -1065,7 +1062,7 @@ namespace BlueLoader
                                                         //new remote
                                                         Action go = () =>
                                                         {
-                                                            if ((byte)(batStatus & 0x10) == 0x10)
+                                                            if ((batStatus & 0x10) == 0x10)
                                                             {
                                                                 Toast.MakeText(this, "Remote battery low.", ToastLength.Long).Show();
                                                             }
@@ -1079,9 +1076,8 @@ namespace BlueLoader
                                                 }
                                                 else
                                                 {
-                                                    string prompt;
-                                                    prompt = iSerno.ToString() + " Already exists.";
-                                                    if ((byte)(batStatus & 0x10) == 0x10)
+                                                    string prompt = iSerno.ToString() + " Already exists.";
+                                                    if ((batStatus & 0x10) == 0x10)
                                                     {
                                                         prompt += " Remote battery low.";
                                                     }
