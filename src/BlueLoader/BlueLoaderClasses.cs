@@ -128,13 +128,13 @@ namespace BlueLoader
             RememberMe = string.Empty;
         }
 
-        public LoginClass(long id, string uname, string ccode, string pwd,string memory)
+        public LoginClass(long id, string uname, string ccode, string pwd,string rememberMe)
         {
             this.Id = id;
             this.Username = uname;
             this.CombCode = ccode;
             this.Password = pwd;
-            this.RememberMe = memory;
+            this.RememberMe = rememberMe;
         }
         public override string ToString()
         {
@@ -204,21 +204,21 @@ namespace BlueLoader
                 {
                     if (logins.Id < 0)
                     {
-                        command.CommandText = "INSERT INTO LOGIN (USERNAME, COMBCODE, PASSWORD, REMEMBERME) VALUES (@Username, @Combcode, @Password, @Remeberme); SELECT last_insert_rowid();";
+                        command.CommandText = "INSERT INTO LOGIN (USERNAME, COMBCODE, PASSWORD, REMEMBERME) VALUES (@Username, @Combcode, @Password, @RememberMe); SELECT last_insert_rowid();";
                         command.Parameters.AddWithValue("@Username", logins.Username);
                         command.Parameters.AddWithValue("@Combcode", logins.CombCode);
                         command.Parameters.AddWithValue("@Password", logins.Password);
-                        command.Parameters.AddWithValue("@Remeberme", logins.RememberMe);
+                        command.Parameters.AddWithValue("@RememberMe", logins.RememberMe);
                         logins.Id = (long)command.ExecuteScalar();
                     }
                     else
                     {
-                        command.CommandText = "UPDATE LOGIN SET USERNAME = @Username, COMBCODE = @Combcode, PASSWORD = @Passsword, REMEMBERME = @Remeberme WHERE Id = @Id";
+                        command.CommandText = "UPDATE LOGIN SET USERNAME = @Username, COMBCODE = @Combcode, PASSWORD = @Password, REMEMBERME = @RememberMe WHERE Id = @Id";
                         command.Parameters.AddWithValue("@Id", logins.Id);
                         command.Parameters.AddWithValue("@Username", logins.Username);
                         command.Parameters.AddWithValue("@Combcode", logins.CombCode);
-                        command.Parameters.AddWithValue("@Passsword", logins.Password);
-                        command.Parameters.AddWithValue("@Remeberme", logins.RememberMe);
+                        command.Parameters.AddWithValue("@Password", logins.Password);
+                        command.Parameters.AddWithValue("@RememberMe", logins.RememberMe);
                         command.ExecuteNonQuery();
                     }
                 }
@@ -437,14 +437,14 @@ namespace BlueLoader
                 dataStream.Close();
                 // Get the response.
                 WebResponse response = await request.GetResponseAsync();
-                System.IO.Stream datasstream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(datasstream);
+                System.IO.Stream responseStream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(responseStream);
                 // read back the data 
                 responseFromServer = reader.ReadToEnd();
 
                 reader.Close();
                 // Close the Stream object.
-                datasstream.Close();
+                responseStream.Close();
                 // Close the response
                 response.Close();
 
@@ -508,14 +508,14 @@ namespace BlueLoader
                 dataStream.Close();
                 // Get the response.
                 WebResponse response = await request.GetResponseAsync();
-                System.IO.Stream datasstream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(datasstream);
+                System.IO.Stream responseStream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(responseStream);
                 // read back the data 
                 responseFromServer = reader.ReadToEnd();
 
                 reader.Close();
                 // Close the Stream object.
-                datasstream.Close();
+                responseStream.Close();
                 // Close the response
                 response.Close();
 
